@@ -43,7 +43,8 @@ namespace COEdeKIDOU {
                 // Stored trimmed, so a phrase typed with surrounding spaces still equals the
                 // recognized text compared in App; setting " hi " after "hi" counts as no change.
                 if (SetProperty(ref _voice, value.Trim())) {
-                    // A changed phrase also sets KeyUpdate, which other edits leave alone.
+                    // A changed phrase also sets KeyUpdate, as a changed Active does; other edits
+                    // leave it alone.
                     Update = KeyUpdate = true;
                 }
             }
@@ -104,7 +105,7 @@ namespace COEdeKIDOU {
         /// <summary>
         /// Keyboard Update Flag
         /// </summary>
-        public static bool KeyUpdate { get; private set; } = false;
+        public static bool KeyUpdate { get; set; } = false;
 
         /// <summary>
         /// Update Flag
@@ -158,7 +159,11 @@ namespace COEdeKIDOU {
         /// </summary>
         public bool Active {
             get => _active;
-            set => SetProperty(ref _active, value);
+            set {
+                if (SetProperty(ref _active, value)) {
+                    Update = KeyUpdate = true;
+                }
+            }
         }
 
         public override string ToString() {
