@@ -79,6 +79,11 @@ namespace COEdeKIDOU {
         /// </summary>
         public static ImageSource? WebImage => _webImage;
 
+        /// <summary>
+        /// Listening is paused for a spoken reply and MessageTalk is to resume it
+        /// </summary>
+        public static bool ListenPause { get; set; } = false;
+
         private static MainWindow? _win = null;
         private const string MxKey = "MELVOLIA.COEdeKIDOU";
         // アプリケーションのバージョン data 
@@ -215,10 +220,10 @@ namespace COEdeKIDOU {
             if (cmd.Command.StartsWith("http")) {
                 cmd.image = _webImage!;
             } else if (File.Exists(cmd.IconPath)) {
-                var icon = 0 <= cmd.iconno ? InteropHelper.GetIconImage(cmd.IconPath, cmd.iconno) : System.Drawing.Icon.ExtractAssociatedIcon(cmd.IconPath);
+                using var icon = 0 <= cmd.iconno ? InteropHelper.GetIconImage(cmd.IconPath, cmd.iconno) : System.Drawing.Icon.ExtractAssociatedIcon(cmd.IconPath);
                 cmd.image = InteropHelper.ToImageSource(icon!);
             }else if (File.Exists(cmd.Command)) {
-                System.Drawing.Icon? icon = System.Drawing.Icon.ExtractAssociatedIcon(cmd.Command);
+                using System.Drawing.Icon? icon = System.Drawing.Icon.ExtractAssociatedIcon(cmd.Command);
                 cmd.image = InteropHelper.ToImageSource(icon!);
             }
             _win?.UpdateAppIcon(cmd);
@@ -266,7 +271,9 @@ namespace COEdeKIDOU {
                 Name = "Listen"
             };
             mi.Click += (s, e) => {
-                // Toggles recognition; the main window buttons are refreshed to match.
+                // Toggles recognition, ending a pause for a reply; the main window buttons are
+                // refreshed to match.
+                ListenPause = false;
                 VListen.SetState(!VListen.Active);
                 _win?.UpdateButton();
             };
@@ -329,7 +336,7 @@ namespace COEdeKIDOU {
             if (_notify != null) {
                 COEdeKIDOU.Properties.Settings.Default.Talk = VTalk.Talk;
                 COEdeKIDOU.Properties.Settings.Default.Talker = VTalk.AvatorNo;
-                COEdeKIDOU.Properties.Settings.Default.Listen = VListen.Active;
+                COEdeKIDOU.Properties.Settings.Default.Listen = VListen.Active || ListenPause;
                 COEdeKIDOU.Properties.Settings.Default.SaveSetting();
                 _notify.Dispose();
             }
@@ -413,13 +420,16 @@ namespace COEdeKIDOU {
             }
             // Any reply still being spoken is cancelled so replies do not stack up.
             VTalk.SpeakAsyncCancelAll();
-            // Recognition is paused while speaking and resumed after a fixed 3 seconds, so the
-            // reply is not heard as a new command; longer replies can still overlap.
+            // Recognition is paused while speaking and resumed after a fixed 3 seconds, unless the
+            // user switched it in the meantime, so the reply is not heard as a new command; longer
+            // replies can still overlap.
             if (VListen.Active) {
                 VListen.SetState(false);
+                ListenPause = true;
                 _ = Current.Dispatcher.InvokeAsync(async () => {
                     await Task.Delay(3 * 1000);
-                    VListen.SetState(true);
+                    if (ListenPause) VListen.SetState(true);
+                    ListenPause = false;
                 });
             }
             VTalk.Readaloud(msg, true);

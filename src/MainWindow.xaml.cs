@@ -94,6 +94,7 @@ namespace COEdeKIDOU {
         }
 
         private void Listen_Click(object sender, RoutedEventArgs e) {
+            App.ListenPause = false;
             App.VListen.SetState(!App.VListen.Active);
             UpdateButton();
         }
