@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.CodeDom.Compiler;
 using System.IO;
-using System.Buffers;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -10,7 +8,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Threading;
 using System.Windows.Interop;
 using System.Reflection;
 using System.Collections.ObjectModel;
@@ -263,7 +260,7 @@ namespace COEdeKIDOU {
         /// </summary>
         private ContextMenu TrayMenu() {
             ContextMenu ptop = new();
-            ptop.Opened += new RoutedEventHandler(Tray_MenuOpening);
+            ptop.Opened += Tray_MenuOpening;
 
             var mi = new MenuItem
             {
@@ -400,7 +397,7 @@ namespace COEdeKIDOU {
                 // URLs and items without an icon path go through the shell open verb with no
                 // arguments, so Argment is used only for items that have an IconPath.
                 if(cmd.Command.StartsWith("http") || string.IsNullOrEmpty(cmd.IconPath)) {
-                    Win32API.Execute(win, "open", cmd.Command, (string?)null!, (string?)null!);
+                    Win32API.Execute(win, "open", cmd.Command, null, null);
                 }else {
                     _ = Process.Start(cmd.Command, cmd.Argment);
                 }
