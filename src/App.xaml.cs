@@ -51,7 +51,7 @@ namespace COEdeKIDOU {
         /// <summary>
         /// Module Icon File 16px - 256px
         /// </summary>
-        public const string _moduleIcon = "pack://application:,,,/Resources/COEdeKIDOU.ico";
+        public const string ModuleIconUri = "pack://application:,,,/Resources/COEdeKIDOU.ico";
 
         /// <summary>
         /// Shortcut Keys Activation URL
@@ -121,8 +121,8 @@ namespace COEdeKIDOU {
             // StoreApp and the package family name it returns decide where WorkPath points, so
             // this has to run before anything reads WorkPath or ModuleIcon.
             StoreApp = Libs.GetStoreLocal(Environment.GetCommandLineArgs()[0], "YOUR_STORE_PACKAGE_ID", out string pfam);
-            Assembly ad = Assembly.GetExecutingAssembly();
-            WorkPath = AssemblyData.GetFilePath(ad, pfam);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            WorkPath = AssemblyData.GetFilePath(assembly, pfam);
 
             // A second instance stops here, before any settings are loaded or windows are created.
             if (!_currentApp.CheckCurrent(MxKey, COEdeKIDOU.Properties.Resources.W_Running)) {
@@ -147,26 +147,26 @@ namespace COEdeKIDOU {
             if (StoreApp) {
                 // Under the Store package the icon is copied into WorkPath so a startup shortcut
                 // has a real file to point at through ModuleIcon.
-                Libs.CopyModuleIcon(ModuleIcon, _moduleIcon);
+                Libs.CopyModuleIcon(ModuleIcon, ModuleIconUri);
             }
             // Web page icon
-            string bm = Path.Combine(WorkPath, "Dummy.html");
+            string dummyHtml = Path.Combine(WorkPath, "Dummy.html");
             // The embedded HTML page is written once so the shell can report the icon associated
             // with .html files; a failed write is ignored and the file is still used for
             // ExtractAssociatedIcon.
-            if (!File.Exists(bm)) {
+            if (!File.Exists(dummyHtml)) {
                 try {
-                    using var s7 = ad.GetManifestResourceStream("COEdeKIDOU.Resources.Dummy.html");
-                    if (s7 != null) {
-                        using var st = new StreamReader(s7, Encoding.UTF8);
-                        using var sw = new StreamWriter(bm, false, Encoding.UTF8);
-                        sw.WriteLine(st.ReadToEnd());
+                    using var stream = assembly.GetManifestResourceStream("COEdeKIDOU.Resources.Dummy.html");
+                    if (stream != null) {
+                        using var reader = new StreamReader(stream, Encoding.UTF8);
+                        using var writer = new StreamWriter(dummyHtml, false, Encoding.UTF8);
+                        writer.WriteLine(reader.ReadToEnd());
                     }
                 } catch {
                     // ignored
                 }
             }
-            _webImage = InteropHelper.ToImageSource(System.Drawing.Icon.ExtractAssociatedIcon(bm));
+            _webImage = InteropHelper.ToImageSource(System.Drawing.Icon.ExtractAssociatedIcon(dummyHtml));
             COEdeKIDOU.Properties.Settings.Default.LoadSetting();
             COEdeKIDOU.Properties.Settings.Default.LoadDataList(ComdList);
             // The culture's LCID in hex is what the speech modules get: Japanese 0x0411 becomes
@@ -195,7 +195,7 @@ namespace COEdeKIDOU {
             }
 
             // Application Startup
-            _notify = new NotifyIconEx(new Uri(_moduleIcon), COEdeKIDOU.Properties.Resources.Title, TrayMenu());
+            _notify = new NotifyIconEx(new Uri(ModuleIconUri), COEdeKIDOU.Properties.Resources.Title, TrayMenu());
 
             // Creating the main window
             _win = new MainWindow();
@@ -259,8 +259,8 @@ namespace COEdeKIDOU {
         /// Tasktop Menu
         /// </summary>
         private ContextMenu TrayMenu() {
-            ContextMenu ptop = new();
-            ptop.Opened += Tray_MenuOpening;
+            ContextMenu menu = new();
+            menu.Opened += Tray_MenuOpening;
 
             var mi = new MenuItem
             {
@@ -274,7 +274,7 @@ namespace COEdeKIDOU {
                 VListen.SetState(!VListen.Active);
                 _win?.UpdateButton();
             };
-            ptop.Items.Add(mi);
+            menu.Items.Add(mi);
 
             mi = new MenuItem {
                 Header = COEdeKIDOU.Properties.Resources.M_Voi,
@@ -285,7 +285,7 @@ namespace COEdeKIDOU {
                 VTalk.Talk = !VTalk.Talk;
                 _win?.UpdateButton();
             };
-            ptop.Items.Add(mi);
+            menu.Items.Add(mi);
 
             mi = new MenuItem {
                 Header = ControlLibrary.Properties.Resources.M_Config,
@@ -299,8 +299,8 @@ namespace COEdeKIDOU {
             mi.Click += (s, e) => {
                 ShowMainWindow();
             };
-            ptop.Items.Add(mi);
-            ptop.Items.Add(new Separator());
+            menu.Items.Add(mi);
+            menu.Items.Add(new Separator());
             mi = new MenuItem {
                 Header = COEdeKIDOU.Properties.Resources.M_Exit,
                 Name = "Exit",
@@ -313,8 +313,8 @@ namespace COEdeKIDOU {
             mi.Click += (s, e) => {
                 Shutdown();
             };
-            ptop.Items.Add(mi);
-            return ptop;
+            menu.Items.Add(mi);
+            return menu;
         }
 
         private void ShowMainWindow() {
@@ -470,7 +470,7 @@ namespace COEdeKIDOU {
             VerInfo.Title = $"{COEdeKIDOU.Properties.Resources.Title} Version {VerInfo.VersionStr}";
             VerInfo.VectorUrl = url;
             VerInfo.Copyright = "Copyright 2023-2025.";
-            VerInfo.IconImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(_moduleIcon));
+            VerInfo.IconImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(ModuleIconUri));
             new AboutDialog(VerInfo).Show3(hwnd);
         }
     }
